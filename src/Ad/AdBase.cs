@@ -1,0 +1,99 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System;
+namespace UnityGame.Ad
+{
+    /// <summary>
+    /// Banner-style ads share one native slot, tracked by _CurrentInstance. Moving the slot to
+    /// another ad type calls ChangeInstance and then reloads.
+    /// </summary>
+    public abstract class AdBase : MonoBehaviour
+    {
+        protected bool _IsShow;
+        protected static AdBase _CurrentInstance;
+        protected abstract void SetInstance(AdBase instance);
+        protected abstract void ShowAd();
+        protected abstract void HideAd();
+        protected abstract void LoadAd(bool isSetup);
+        protected abstract void CreateTexture();
+
+        protected virtual void PostHideAd()
+        {
+        }
+
+        protected virtual void ChangeInstance()
+        {
+        }
+
+        protected virtual void Start()
+        {
+            _IsShow = false;
+            SetInstance(this);
+            LoadAd(true);
+            CreateTexture();
+        }
+
+        /// <summary>
+        /// Repeated Show calls do nothing until HideBase runs. If another type held the slot, it is
+        /// swapped and reloaded before showing.
+        /// </summary>
+        public void ShowBase()
+        {
+            if (_IsShow)
+            {
+                return;
+            }
+
+            _IsShow = true;
+            if (_CurrentInstance != this)
+            {
+                _CurrentInstance = this;
+                ChangeInstance();
+                LoadAd(false);
+            }
+            ShowAd();
+        }
+
+        /// <summary>
+        /// Hide is ignored when not shown, so HideAd and PostHideAd run once per show.
+        /// </summary>
+        public void HideBase()
+        {
+            if (!_IsShow)
+            {
+                return;
+            }
+
+            _IsShow = false;
+            HideAd();
+            PostHideAd();
+        }
+
+        /// <summary>
+        /// Always reloads and then hides, so loading ahead of time never puts an ad on screen.
+        /// </summary>
+        public void LoadBase()
+        {
+            if (_CurrentInstance != this)
+            {
+                _CurrentInstance = this;
+                ChangeInstance();
+            }
+
+            LoadAd(false);
+            HideAd();
+        }
+
+        protected void CreateTexture(int width, int height, Func<int, int> offset = null)
+        {
+        }
+
+        private void CreateTexture(int x, int y, int width, int height)
+        {
+        }
+
+        private void OnGUI()
+        {
+        }
+    }
+}

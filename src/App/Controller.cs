@@ -1,0 +1,10 @@
+using UnityEngine;
+namespace UnityGame.App
+{
+    public class Controller : MonoBehaviour
+    {
+        void Start()
+        {
+        }
+    }
+}
