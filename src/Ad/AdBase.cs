@@ -11,6 +11,8 @@ namespace UnityGame.Ad
     {
         protected bool _IsShow;
         protected static AdBase _CurrentInstance;
+        private Texture2D _Texture;
+        private Rect _TextureRect;
         protected abstract void SetInstance(AdBase instance);
         protected abstract void ShowAd();
         protected abstract void HideAd();
@@ -86,14 +88,23 @@ namespace UnityGame.Ad
 
         protected void CreateTexture(int width, int height, Func<int, int> offset = null)
         {
+            // Screen pixels with the origin at the top left: centred across, offset gives y from
+            // the height.
+            CreateTexture((Screen.width - width) / 2, offset?.Invoke(height) ?? 0, width, height);
         }
 
         private void CreateTexture(int x, int y, int width, int height)
         {
+            _Texture = new Texture2D(width, height);
+            _TextureRect = new Rect(x, y, width, height);
         }
 
         private void OnGUI()
         {
+            if (_IsShow && _Texture != null)
+            {
+                GUI.DrawTexture(_TextureRect, _Texture);
+            }
         }
     }
 }

@@ -27,7 +27,7 @@ namespace UnityGame.App.Scene
         void Start()
         {
             SetupSdk();
-            SceneManager.LoadScene(1);
+            UnityEngine.SceneManagement.SceneManager.LoadScene(1);
         }
 
         #endregion
