@@ -58,13 +58,12 @@ namespace UniRx
     }
 
     // The frame clock: time-based operators run on a virtual-time scheduler that follows Time.time,
-    // frame-based work counts Ticks, and results from other threads wait in the inbox for a Tick.
+    // frame-based work waits for a later frame, and results from other threads wait in the inbox for a Tick.
     public static class FrameScheduler
     {
         private static readonly DateTimeOffset Epoch = new DateTimeOffset(2000, 1, 1, 0, 0, 0, TimeSpan.Zero);
         private static FrameClock _Clock = new FrameClock();
         private static List<(long Tick, Action Run)> _Frames = new List<(long, Action)>();
-        private static long _Ticks;
 
         internal static ConcurrentQueue<Action> Inbox { get; private set; } = new ConcurrentQueue<Action>();
 
@@ -86,7 +85,7 @@ namespace UniRx
                 run();
                 return;
             }
-            _Frames.Add((_Ticks + frames, run));
+            _Frames.Add((Time.frameCount + frames, run));
         }
 
         internal static void Tick()
@@ -95,9 +94,8 @@ namespace UniRx
             {
                 Guard(post);
             }
-            _Ticks++;
             int i;
-            while ((i = _Frames.FindIndex(x => x.Tick <= _Ticks)) >= 0)
+            while ((i = _Frames.FindIndex(x => x.Tick <= Time.frameCount)) >= 0)
             {
                 var work = _Frames[i];
                 _Frames.RemoveAt(i);
@@ -111,7 +109,6 @@ namespace UniRx
             _Clock = new FrameClock();
             _Frames = new List<(long, Action)>();
             Inbox = new ConcurrentQueue<Action>();
-            _Ticks = 0;
         }
 
         // Like a message: an exception is recorded and the frame goes on.
