@@ -129,6 +129,19 @@ namespace Tests
             Assert.Empty(Host.Errors);
         }
 
+        [Fact]
+        public void GuideLineStopsAtHardRopesButNotAtCutRopes()
+        {
+            Open("Stage2");
+            Aim(0f, 3.5f);
+            var guide = Find<LineRenderer>("GuideLine");
+            Assert.Equal(31, guide.positionCount);
+            Find("Rope").GetComponentsInChildren<RopeChain>().ToList().ForEach(x => x.Attr = RopeAttr.Hard);
+            Host.Step();
+            Assert.InRange(guide.positionCount, 2, 30);
+            Assert.Equal(2.8f, guide.GetPosition(guide.positionCount - 1).y, 1);
+        }
+
         [Theory]
         [InlineData(20f, 0.4f)]
         [InlineData(85f, 3f)]

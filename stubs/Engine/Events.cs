@@ -21,11 +21,6 @@ namespace UnityEngine.Events
             _Calls.RemoveAll(x => x == call);
         }
 
-        public void RemoveAllListeners()
-        {
-            _Calls.Clear();
-        }
-
         // Listeners added or removed while invoking take effect on the next Invoke.
         public void Invoke()
         {

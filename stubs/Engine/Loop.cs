@@ -453,7 +453,6 @@ namespace UnityEngine
     {
         public static float deltaTime { get { return 1f / 60f; } }
         public static float fixedDeltaTime { get { return 1f / 60f; } }
-        public static float unscaledDeltaTime { get { return 1f / 60f; } }
         public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
     }

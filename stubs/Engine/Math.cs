@@ -331,9 +331,6 @@ namespace UnityEngine
         }
 
         public RectOffset(int left, int right, int top, int bottom) => (this.left, this.right, this.top, this.bottom) = (left, right, top, bottom);
-
-        public int horizontal => left + right;
-        public int vertical => top + bottom;
     }
 
     public static class Mathf
@@ -358,8 +355,6 @@ namespace UnityEngine
         public static float Floor(float f) => (float)Math.Floor(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-        public static int RoundToInt(float f) => (int)Math.Round(f);
-
         // Checks the minimum first, then the maximum; never throws (Clamp(0, 0, -760) == -760).
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
@@ -376,8 +371,6 @@ namespace UnityEngine
             return length - Abs(t - length);
         }
 
-        public static float MoveTowards(float current, float target, float maxDelta) => Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-
         // Invariant culture; a value that rounds to zero prints without a minus sign.
         internal static string Format(string format, params float[] values)
         {
@@ -385,7 +378,5 @@ namespace UnityEngine
             string text = string.Format(CultureInfo.InvariantCulture, format, args);
             return Regex.Replace(text, @"-(0\.0*)(?![0-9])", "$1");
         }
-
-        public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
     }
 }

@@ -148,11 +148,6 @@ namespace UnityEngine
             _Textures[name] = value;
         }
 
-        public Texture GetTexture(string name)
-        {
-            return _Textures.TryGetValue(name, out var t) ? t : null;
-        }
-
         public void Clear()
         {
             _Textures.Clear();
@@ -169,15 +164,6 @@ namespace UnityEngine
             foreach (var pair in properties?._Textures ?? new Dictionary<string, Texture>())
             {
                 _Block._Textures[pair.Key] = pair.Value;
-            }
-        }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            dest.Clear();
-            foreach (var pair in _Block?._Textures ?? new Dictionary<string, Texture>())
-            {
-                dest._Textures[pair.Key] = pair.Value;
             }
         }
     }
@@ -240,16 +226,6 @@ namespace UnityEngine
             {
                 _Pixels[y * width + x] = color;
             }
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            return _Pixels.Length == 0 ? Color.clear : _Pixels[Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1)];
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            Array.Copy(colors, _Pixels, Math.Min(colors.Length, _Pixels.Length));
         }
 
         // The screen is never drawn, so the pixels read are black.
@@ -368,7 +344,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float depth { get; set; }
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
 
         public static Camera main
@@ -383,13 +358,6 @@ namespace UnityEngine
             Vector3 p = transform.position;
             float k = UnitsPerPixel;
             return new Vector3(p.x + (position.x - Screen.width / 2f) * k, p.y + (position.y - Screen.height / 2f) * k, p.z + position.z);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 p = transform.position;
-            float k = UnitsPerPixel;
-            return new Vector3((position.x - p.x) / k + Screen.width / 2f, (position.y - p.y) / k + Screen.height / 2f, position.z - p.z);
         }
     }
 

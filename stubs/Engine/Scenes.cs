@@ -37,12 +37,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return _Data?.Name; } }
         public int buildIndex { get { return _Data?.BuildIndex ?? -1; } }
-        public bool isLoaded { get { return _Data != null && _Data.Loaded; } }
-
-        public bool IsValid()
-        {
-            return _Data != null;
-        }
     }
 
     public static class SceneManager
@@ -57,11 +51,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneByName(string name)
         {
             return new Scene(Engine.Scenes.FirstOrDefault(x => x.Name == name));
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            return new Scene(Engine.Scenes[index]);
         }
 
         public static void LoadScene(int index)

@@ -56,14 +56,6 @@ namespace UnityEngine
             }
         }
 
-        public static void LogWarning(object message)
-        {
-            if (unityLogger.logEnabled)
-            {
-                Console.Error.WriteLine(message);
-            }
-        }
-
         public static void LogError(object message)
         {
             if (unityLogger.logEnabled)

@@ -19,7 +19,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return _LocalPosition; } set { _LocalPosition = value; } }
         public Quaternion localRotation { get { return _LocalRotation; } set { _LocalRotation = value; } }
         public Vector3 localScale { get { return _LocalScale; } set { _LocalScale = value; } }
-        public int childCount { get { return Children.Count; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
 
@@ -36,18 +35,12 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value.x, value.y, value.z); } }
-        public Vector3 localEulerAngles { get { return _LocalRotation.eulerAngles; } set { _LocalRotation = Quaternion.Euler(value.x, value.y, value.z); } }
         public Vector3 lossyScale { get { return _Parent == null ? _LocalScale : Vector3.Scale(_Parent.lossyScale, _LocalScale); } }
 
         public Transform parent
         {
             get { return _Parent; }
             set { SetParent(value, true); }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return Children[index];
         }
 
         public Vector3 TransformPoint(Vector3 local)
@@ -143,7 +136,6 @@ namespace UnityEngine
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
         public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
 
         /// <summary>

@@ -155,7 +155,7 @@ namespace UnityGame.App.Game
                     for (var f = 0.1f; f <= 3f && !isCollision; f += 0.1f)
                     {
                         var p = CalcRigidSimulate(transform.position, force, 1f, f);
-                        var netLayer = 1 << LayerMask.GetMask("Net");
+                        var netLayer = LayerMask.GetMask("Net");
                         var raycat = Physics2D.CircleCast(prevPos, 0.1f, (p - prevPos).normalized, (p - prevPos).magnitude, netLayer);
                         if (raycat.transform != null)
                         {

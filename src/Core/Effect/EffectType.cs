@@ -1,4 +1,4 @@
-namespace UnityGame.App.Manager
+namespace UnityGame.Core.Effect
 {
     /// <summary>
     /// Effect ids, in the order of EffectSystem's prefab list.
