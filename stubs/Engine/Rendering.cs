@@ -16,39 +16,14 @@ namespace UnityEngine
         Tiled
     }
 
-    public enum TextureFormat
-    {
-        RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
-    }
-
     public class Renderer : Component
     {
-        private Material _Material;
-        [NonSerialized] private bool _OwnMaterial;
+        [NonSerialized] private Material _Material;
 
         public bool enabled { get; set; } = true;
 
-        public Material sharedMaterial
-        {
-            get { return _Material; }
-            set { _Material = value; _OwnMaterial = false; }
-        }
-
-        // The first read gives this renderer its own copy of the shared material.
-        public Material material
-        {
-            get
-            {
-                if (!_OwnMaterial)
-                {
-                    _Material = _Material != null ? new Material(_Material) : new Material();
-                    _OwnMaterial = true;
-                }
-                return _Material;
-            }
-        }
+        // Each renderer has its own material, made on first read.
+        public Material material { get { return _Material ?? (_Material = new Material()); } }
     }
 
     public class SpriteRenderer : Renderer
@@ -105,38 +80,7 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        private Mesh _Mesh;
-        [NonSerialized] private bool _OwnMesh;
-
-        public Mesh sharedMesh
-        {
-            get { return _Mesh; }
-            set { _Mesh = value; _OwnMesh = false; }
-        }
-
-        // The first read gives this filter its own copy of the shared mesh.
-        public Mesh mesh
-        {
-            get
-            {
-                if (!_OwnMesh)
-                {
-                    var m = new Mesh();
-                    if (_Mesh != null)
-                    {
-                        m.name = _Mesh.name;
-                        m.vertices = (Vector3[])_Mesh.vertices.Clone();
-                        m.uv = (Vector2[])_Mesh.uv.Clone();
-                        m.uv2 = (Vector2[])_Mesh.uv2.Clone();
-                        m.triangles = (int[])_Mesh.triangles.Clone();
-                    }
-                    _Mesh = m;
-                    _OwnMesh = true;
-                }
-                return _Mesh;
-            }
-            set { _Mesh = value; _OwnMesh = true; }
-        }
+        public Mesh sharedMesh { get; set; }
     }
 
     public class MaterialPropertyBlock
@@ -172,22 +116,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, Vector2> _Offsets = new Dictionary<string, Vector2>();
 
-        public Texture mainTexture { get; set; }
-
-        public Material()
-        {
-        }
-
-        public Material(Material source)
-        {
-            name = source.name;
-            mainTexture = source.mainTexture;
-            foreach (var pair in source._Offsets)
-            {
-                _Offsets[pair.Key] = pair.Value;
-            }
-        }
-
         public Vector2 GetTextureOffset(string name)
         {
             return _Offsets.TryGetValue(name, out var v) ? v : Vector2.zero;
@@ -209,11 +137,7 @@ namespace UnityEngine
     {
         private readonly Color[] _Pixels;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false)
-        {
-        }
-
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        public Texture2D(int width, int height)
         {
             this.width = width;
             this.height = height;
