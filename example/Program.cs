@@ -107,6 +107,11 @@ namespace Example
                 {
                     line += $" slider={slider.value:0.00}";
                 }
+                var group = go.GetComponent<CanvasGroup>();
+                if (group != null)
+                {
+                    line += $" group={group.alpha:0.00}";
+                }
                 var sprite = go.GetComponent<SpriteRenderer>();
                 if (sprite != null)
                 {

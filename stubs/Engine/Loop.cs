@@ -630,6 +630,10 @@ namespace UnityEngine
             Time.time = 0f;
             Time.frameCount = 0;
             Input.Reset();
+            Input.multiTouchEnabled = true;
+            Debug.unityLogger.logEnabled = true;
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Handheld.IsActivityIndicatorShown = false;
             Screen.Set(1080, 1920);
             Physics2D.Reset();
             UniRx.FrameScheduler.Reset();
