@@ -119,6 +119,8 @@ namespace Example
                 }
                 Console.WriteLine(line);
             }
+            Console.WriteLine($"sent: {string.Join(", ", StubLog.Events)}");
+            Console.WriteLine($"ads: {string.Join(", ", IronSource.Calls)}");
         }
     }
 }
