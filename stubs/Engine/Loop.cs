@@ -34,8 +34,6 @@ namespace UnityEngine
         public static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         private static readonly Dictionary<(Type, string), MethodInfo> _Methods = new Dictionary<(Type, string), MethodInfo>();
 
-        public static event Action EndOfFrame;
-
         static Engine()
         {
             Clear();
@@ -54,7 +52,6 @@ namespace UnityEngine
             Resources.Clear();
             PendingStart.Clear();
             Coroutines.Clear();
-            EndOfFrame = null;
         }
 
         public static SceneData TargetScene { get { return Building ?? Active ?? Prefabs; } }
@@ -437,7 +434,6 @@ namespace UnityEngine
             Broadcast("OnGUI");
             UI.Graphic.RebuildDirty();
             RunCoroutines(true);
-            EndOfFrame?.Invoke();
             while (DestroyQueue.Count > 0)
             {
                 var list = DestroyQueue.ToList();
