@@ -57,7 +57,7 @@ namespace UniRx
         public IDisposable Subscribe(IObserver<T> observer) => _Inner.Subscribe(observer);
     }
 
-    // The frame clock: time-based operators run on a virtual-time scheduler that follows Time.time,
+    // The frame clock: time-based operators run on a virtual-time scheduler that follows the frame count,
     // frame-based work waits for a later frame, and results from other threads wait in the inbox for a Tick.
     public static class FrameScheduler
     {
@@ -245,7 +245,7 @@ namespace UniRx
             });
         }
 
-        // The clock is brought to this frame's Time.time on subscribe and on each value, so that a
+        // The clock is brought to this frame on subscribe and on each value, so that a
         // delay counts from the frame it starts in.
         private static IObservable<T> Timed<T>(IObservable<T> source, Func<IObservable<T>, IScheduler, IObservable<T>> op)
         {
