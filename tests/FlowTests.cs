@@ -108,7 +108,13 @@ namespace Tests
             var go = S.Obj("Go", Find("Canvas").transform, 0f, 0f, typeof(RectTransform), typeof(Image), typeof(Button));
             S.Add<Changer>(go, "_Name", "Stage1", "_IsSingle", true);
             Host.Step();
-            Record();
+            Record(x =>
+            {
+                if (x.Event == SceneEvent.Loaded)
+                {
+                    Find<SpriteRenderer>("Bg").color = new Color(1f, 1f, 1f, 0f);
+                }
+            });
             Assert.True(Host.Click("Go"));
             Assert.True(DecidePlaying);
             Assert.False(topInput.enabled);
@@ -116,7 +122,7 @@ namespace Tests
             var root = Find("Stage1");
             var input = root.GetComponentInChildren<EventSystem>();
             var group = root.GetComponentInChildren<CanvasGroup>();
-            var sprite = Find<SpriteRenderer>("ResultBg");
+            var sprite = Find<SpriteRenderer>("Bg");
             var camera = root.GetComponentInChildren<Camera>();
             Assert.False(input.enabled);
             Assert.InRange(group.alpha, 0.01f, 0.99f);

@@ -103,11 +103,16 @@ namespace Tests
             var pulley = Find("Pulley").transform.position;
             var wheel = Find("Wheel").transform;
             var loads = new[] { Find("Load0"), Find("Load1") };
-            Assert.True(Vector3.Distance(pulley + Vector3.up * 1.45f, loads[0].transform.position) < 0.01f);
-            Assert.True(Vector3.Distance(pulley + Vector3.up * -1.45f, loads[1].transform.position) < 0.01f);
+            void OnWheel()
+            {
+                Assert.True(Vector3.Distance(pulley + wheel.rotation * Vector3.up * 1.45f, loads[0].transform.position) < 0.01f);
+                Assert.True(Vector3.Distance(pulley + wheel.rotation * Vector3.up * -1.45f, loads[1].transform.position) < 0.01f);
+            }
+            OnWheel();
             var z = wheel.eulerAngles.z;
             Host.Wait(0.5f);
             Near(15f, Turn(z, wheel.eulerAngles.z), 0.6f);
+            OnWheel();
 
             var target = Find("Target");
             var contacts = target.AddComponent<Contacts>();
@@ -130,13 +135,14 @@ namespace Tests
             Assert.Contains("RopeChain(Clone)", contacts.Names);
             target.transform.position = new Vector3(1.5f, 2f, 0f);
 
-            Throw(25f, 3.5f);
-            Host.Wait(0.5f);
+            var y = loads[1].transform.position.y;
+            Stab(loads[1].GetComponentInChildren<RopeChain>().gameObject);
+            Host.Wait(0.2f);
             Assert.Equal(new[] { RigidbodyType2D.Kinematic, RigidbodyType2D.Dynamic }, loads.Select(x => x.GetComponent<Rigidbody2D>().bodyType));
-            Assert.True(loads[1].transform.position.y < pulley.y - 1.6f);
+            Assert.True(loads[1].transform.position.y < y - 0.5f);
             z = wheel.eulerAngles.z;
-            Throw(12f, 3.5f);
-            Host.Wait(0.5f);
+            Stab(loads[0].GetComponentInChildren<RopeChain>().gameObject);
+            Host.Wait(0.2f);
             Assert.Equal(RigidbodyType2D.Dynamic, loads[0].GetComponent<Rigidbody2D>().bodyType);
             Assert.NotEqual(z, wheel.eulerAngles.z);
             z = wheel.eulerAngles.z;

@@ -273,6 +273,8 @@ namespace Tests
         public void ClearSavesBestStarsAndOpensTheClearScreen()
         {
             Boot();
+            var result = Find<SpriteRenderer>("ResultBg");
+            Assert.Equal(0f, result.color.a);
             var status = Watch(Game.OnStatusObservable());
             Throw(0f, 1.6f);
             while (status.Last() != GameStatus.Clear)
@@ -290,6 +292,7 @@ namespace Tests
             Assert.False(IronSource.BannerShown);
             Host.Wait(0.7f);
             Assert.Equal(1f, Find<CanvasGroup>("Clear").alpha);
+            Assert.Equal(1f, result.color.a);
             Assert.Equal(new[] { true, true, true }, Shown("Clear"));
             Assert.True(IronSource.BannerShown && IronSource.BannerSize == IronSourceBannerSize.RECTANGLE);
 
