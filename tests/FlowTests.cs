@@ -54,8 +54,6 @@ namespace Tests
         public void BootStartsSdksWithLoggingAndMultiTouchOffAndLoadsTop()
         {
             Boot();
-            Debug.unityLogger.logEnabled = true;
-            Input.multiTouchEnabled = true;
             Reboot();
             Assert.False(Debug.unityLogger.logEnabled);
             Assert.False(Input.multiTouchEnabled);

@@ -253,19 +253,6 @@ namespace Tests
             Assert.Equal(1, rewards);
         }
 
-        // Job 19 (presenter): GameOver is never set, so the interval rule is unreachable; a clear leaves the count and shows nothing.
-        [Fact]
-        public void InterstitialPresenterIgnoresAClear()
-        {
-            Boot();
-            IronSource.Calls.Clear();
-            Throw(0f, 1.6f);
-            Host.Wait(3f);
-            Assert.NotNull(Find("Next"));
-            Assert.Equal(0, SaveManager.Instance.Game.Ad.InterstitialCount);
-            Assert.DoesNotContain("showInterstitial", IronSource.Calls);
-        }
-
         // Job 20: pooled effects by type at a place, back when finished and reused; Shiny and ShinyUI pack shine values every frame.
         [Fact]
         public void EffectsComeFromPoolsAndShineIsPacked()

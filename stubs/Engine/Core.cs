@@ -83,11 +83,6 @@ namespace UnityEngine
             return Engine.Live<T>().FirstOrDefault();
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            return Engine.Live<T>().ToArray();
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return Clone(original, null, false, null);
@@ -519,10 +514,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)Activator.CreateInstance(typeof(T), true);
-        }
     }
 
     public class TextAsset : Object

@@ -104,36 +104,11 @@ namespace UnityEngine
         }
     }
 
-    public struct Bounds
-    {
-        public Vector3 center;
-        public Vector3 size;
-
-        public Bounds(Vector3 center, Vector3 size)
-        {
-            this.center = center;
-            this.size = size;
-        }
-
-        public Vector3 extents { get { return size * 0.5f; } }
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
-    }
-
     public class Collider2D : Behaviour
     {
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
         public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
-
-        public Bounds bounds
-        {
-            get
-            {
-                GetBox(out Vector2 min, out Vector2 max);
-                return new Bounds(new Vector3((min.x + max.x) * 0.5f, (min.y + max.y) * 0.5f, transform.position.z), new Vector3(max.x - min.x, max.y - min.y, 0f));
-            }
-        }
 
         internal virtual Vector2 LocalSize { get { return Vector2.zero; } }
 
@@ -176,7 +151,6 @@ namespace UnityEngine
     {
         public Rigidbody2D connectedBody { get; set; }
         public bool autoConfigureConnectedAnchor { get; set; } = true;
-        public Vector2 anchor { get; set; }
         public Vector2 connectedAnchor { get; set; }
     }
 
@@ -189,12 +163,10 @@ namespace UnityEngine
     {
     }
 
-    // One side of a contact: collider is the other side, otherCollider this side.
+    // One side of a contact: collider is the other side.
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
@@ -205,7 +177,6 @@ namespace UnityEngine
         public Vector2 point { get; internal set; }
         public float distance { get; internal set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public struct LayerMask
@@ -424,8 +395,8 @@ namespace UnityEngine
                         }
                         continue;
                     }
-                    var toA = new Collision2D { collider = b, otherCollider = a };
-                    var toB = new Collision2D { collider = a, otherCollider = b };
+                    var toA = new Collision2D { collider = b };
+                    var toB = new Collision2D { collider = a };
                     if (isNew)
                     {
                         AddSend(sends, a, ra, "OnCollisionEnter2D", toA);

@@ -91,11 +91,6 @@ namespace UnityEngine
         {
             _Textures[name] = value;
         }
-
-        public void Clear()
-        {
-            _Textures.Clear();
-        }
     }
 
     public class MeshRenderer : Renderer

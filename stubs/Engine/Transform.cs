@@ -19,8 +19,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return _LocalPosition; } set { _LocalPosition = value; } }
         public Quaternion localRotation { get { return _LocalRotation; } set { _LocalRotation = value; } }
         public Vector3 localScale { get { return _LocalScale; } set { _LocalScale = value; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
         public Vector3 position
         {

@@ -309,26 +309,10 @@ namespace UnityEngine.UI
     {
         private float _Value;
 
-        private float _MinValue;
-
-        private float _MaxValue = 1f;
-
-        public float minValue
-        {
-            get { return _MinValue; }
-            set { _MinValue = value; this.value = _Value; }
-        }
-
-        public float maxValue
-        {
-            get { return _MaxValue; }
-            set { _MaxValue = value; this.value = _Value; }
-        }
-
         public float value
         {
             get { return _Value; }
-            set { _Value = Mathf.Clamp(value, _MinValue, _MaxValue); }
+            set { _Value = Mathf.Clamp(value, 0f, 1f); }
         }
     }
 

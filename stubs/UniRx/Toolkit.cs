@@ -11,8 +11,6 @@ namespace UniRx.Toolkit
     {
         private readonly Queue<T> _Items = new Queue<T>();
 
-        public int Count => _Items.Count;
-
         protected abstract T CreateInstance();
 
         // A pooled instance (destroyed ones are skipped) or a new one, activated; null when none can be made.
