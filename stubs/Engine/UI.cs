@@ -312,7 +312,7 @@ namespace UnityEngine.UI
         public float value
         {
             get { return _Value; }
-            set { _Value = Mathf.Clamp(value, 0f, 1f); }
+            set { _Value = Mathf.Clamp01(value); }
         }
     }
 
