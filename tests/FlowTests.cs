@@ -24,13 +24,6 @@ namespace Tests
 
         private static bool DecidePlaying => Enumerable.Range(0, 4).Any(i => SoundManager.Instance.IsPlayingSe(SoundManager.Se.Decide, i));
 
-        private static void Reboot()
-        {
-            Host.Reset();
-            S.Register();
-            Boot();
-        }
-
         private void Record(System.Action<SceneParam> onEvent = null)
         {
             var manager = SceneManager.Instance;

@@ -41,6 +41,16 @@ namespace Tests
         }
 
         /// <summary>
+        /// A new start of the program on the same data folder.
+        /// </summary>
+        protected static void Reboot()
+        {
+            Host.Reset();
+            Scenes.Register();
+            Boot();
+        }
+
+        /// <summary>
         /// Boots, then opens a scene through the game's SceneManager and waits for its fade.
         /// </summary>
         protected static void Open(string scene)
@@ -62,15 +72,23 @@ namespace Tests
         }
 
         /// <summary>
-        /// Drags from the screen point of world (0, -2) away from the aim: angle in degrees from
-        /// straight up (positive turns left), length in world units (192 pixels each).
+        /// The screen point of world (0, -2), where every throw's drag starts.
         /// </summary>
+        protected static readonly Vector2 DragFrom = new Vector2(540f, 576f);
+
+        /// <summary>
+        /// Where a drag from DragFrom ends to aim at angle degrees from straight up (positive turns
+        /// left): away from the aim by length world units (192 pixels each).
+        /// </summary>
+        protected static Vector2 DragTo(float angle, float length)
+        {
+            var rad = angle * Mathf.Deg2Rad;
+            return DragFrom - new Vector2(-Mathf.Sin(rad), Mathf.Cos(rad)) * length * 192f;
+        }
+
         protected static void Throw(float angle, float length)
         {
-            var from = new Vector2(540f, 576f);
-            var rad = angle * Mathf.Deg2Rad;
-            var to = from - new Vector2(-Mathf.Sin(rad), Mathf.Cos(rad)) * length * 192f;
-            Program.Drag(from, to);
+            Program.Drag(DragFrom, DragTo(angle, length));
         }
     }
 }

@@ -35,11 +35,9 @@ namespace Tests
 
         static void Aim(float angle, float length)
         {
-            var from = new Vector2(540f, 576f);
-            var rad = angle * Mathf.Deg2Rad;
-            Host.SetPointer(from, true);
+            Host.SetPointer(DragFrom, true);
             Host.Step();
-            Host.SetPointer(from - new Vector2(-Mathf.Sin(rad), Mathf.Cos(rad)) * length * 192f, true);
+            Host.SetPointer(DragTo(angle, length), true);
             Host.Step();
         }
 

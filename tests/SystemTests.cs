@@ -44,13 +44,6 @@ namespace Tests
             protected override GameObject GetPrefab() => Prefab;
         }
 
-        private static void Restart()
-        {
-            Host.Reset();
-            Scenes.Register();
-            Boot();
-        }
-
         /// <summary>
         /// Adds a component with its fields set before Awake, as a scene load does.
         /// </summary>
@@ -64,9 +57,7 @@ namespace Tests
 
         private static GameObject Ui(string name, float w = 100f, float h = 100f)
         {
-            var go = Scenes.Obj(name, null, 0f, 0f, typeof(RectTransform));
-            ((RectTransform)go.transform).sizeDelta = new Vector2(w, h);
-            return go;
+            return Scenes.Ui(name, null, 0f, 0f, w, h);
         }
 
         private static string Label(string button) => Find(button).GetComponentInChildren<Text>().text;
@@ -100,7 +91,7 @@ namespace Tests
             Assert.Equal(0, bytes.Length % 16);
             Assert.DoesNotContain(guid, Encoding.UTF8.GetString(bytes));
 
-            Restart();
+            Reboot();
             save = SaveManager.Instance;
             Assert.Equal(guid, save.Game.Guid);
             Assert.Equal(2, save.GetStageData(9).Star);
@@ -156,7 +147,7 @@ namespace Tests
             SaveManager.Instance.Config.IsSe = false;
             SaveManager.Instance.Config.IsBgm = false;
             SaveManager.Instance.Save();
-            Restart();
+            Reboot();
             Assert.All(Sources(), x => Assert.True(x.mute));
 
             var go = Ui("Switch");
