@@ -100,26 +100,24 @@ namespace UnityGame.Core
                 return;
             }
 
-            // The same BGM keeps playing (e.g. scenes that share it); a running fade-out turns back.
-            if (_BgmId == id && (_BgmSource.isPlaying || _IsBgmPause))
+            // The same BGM keeps playing (e.g. scenes that share it) and a running fade-out turns
+            // back; another one starts from silence.
+            if (_BgmId != id || !(_BgmSource.isPlaying || _IsBgmPause))
             {
-                _FadeSpeed = fadeSec > 0f ? 1f / fadeSec : 0f;
-                if (fadeSec <= 0f)
-                {
-                    _BgmVolume = 1f;
-                    _BgmSource.volume = _BgmVolume;
-                }
-                return;
+                _BgmId = id;
+                _IsBgmPause = false;
+                _BgmVolume = 0f;
+                _BgmSource.clip = _Bgm[id];
+                _BgmSource.loop = true;
+                _BgmSource.Play();
             }
 
-            _BgmId = id;
-            _IsBgmPause = false;
-            _BgmVolume = fadeSec > 0f ? 0f : 1f;
             _FadeSpeed = fadeSec > 0f ? 1f / fadeSec : 0f;
-            _BgmSource.clip = _Bgm[id];
-            _BgmSource.loop = true;
+            if (fadeSec <= 0f)
+            {
+                _BgmVolume = 1f;
+            }
             _BgmSource.volume = _BgmVolume;
-            _BgmSource.Play();
         }
 
         protected void StopBgm(int id, float fadeSec)
