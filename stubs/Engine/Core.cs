@@ -55,7 +55,7 @@ namespace UnityEngine
             return name;
         }
 
-        public static void Destroy(Object obj, float t = 0f)
+        public static void Destroy(Object obj)
         {
             if (obj)
             {
@@ -370,11 +370,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return _Components.Where(x => !x._Destroyed).OfType<T>().FirstOrDefault();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return _Components.FirstOrDefault(x => !x._Destroyed && type.IsInstanceOfType(x));
         }
 
         public T[] GetComponents<T>()

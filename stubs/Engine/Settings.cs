@@ -166,12 +166,6 @@ namespace UnityEngine
         {
         }
 
-        public T Call<T>(string methodName, params object[] args) => Result<T>();
-
-        public void CallStatic(string methodName, params object[] args)
-        {
-        }
-
         public T CallStatic<T>(string methodName, params object[] args) => Result<T>();
         public T Get<T>(string fieldName) => Result<T>();
         public T GetStatic<T>(string fieldName) => Result<T>();
@@ -182,10 +176,6 @@ namespace UnityEngine
 
         private static T Result<T>()
         {
-            if (typeof(T) == typeof(AndroidJavaClass))
-            {
-                return (T)(object)new AndroidJavaClass(string.Empty);
-            }
             return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(string.Empty) : default(T);
         }
     }

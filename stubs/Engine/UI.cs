@@ -280,11 +280,7 @@ namespace UnityEngine.UI
         [System.NonSerialized]
         private ButtonClickedEvent _OnClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick
-        {
-            get { return _OnClick; }
-            set { _OnClick = value; }
-        }
+        public ButtonClickedEvent onClick { get { return _OnClick; } }
 
         public void OnPointerClick(PointerEventData eventData)
         {
