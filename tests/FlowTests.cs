@@ -158,6 +158,27 @@ namespace Tests
             Assert.Empty(Host.Errors);
         }
 
+        // Rule: a scene without an EventSystem still loads, shows, and is hidden when changing back.
+        [Fact]
+        public void SceneWithoutEventSystemShowsAndIsHidden()
+        {
+            Open("Top");
+            Host.RegisterScene("Plain", () =>
+            {
+                var root = S.Obj("Plain");
+                S.Obj("Camera", root.transform).AddComponent<Camera>();
+                root.AddComponent<Base>();
+            });
+            Record();
+            SceneManager.Instance.Change("Plain", false);
+            Host.Wait(1f);
+            SceneManager.Instance.Change("Top", false);
+            Host.Wait(1f);
+            Assert.Equal(new[] { "PreLoad:Plain", "Loaded:Plain", "Showed:Plain", "Hide:Top", "Hidden:Top" }, _Events);
+            Assert.Null(Find("Plain"));
+            Assert.Empty(Host.Errors);
+        }
+
         // Job 5: a centred grid from a small pool starting at the stage in progress, reused on scrolling; a tile opens its stage.
         [Fact]
         public void SelectShowsTilesFromThePoolAtTheStageInProgressAndOpensAStage()

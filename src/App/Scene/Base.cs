@@ -54,7 +54,7 @@ namespace UnityGame.App.Scene
                     // Input stays off until Showed. CallbackAnim runs after the canvas fade, or at
                     // once when there is no CanvasGroup. Sprite fades are not waited for.
                     camera.depth = x.Priority;
-                    es.enabled = false;
+                    if (es) es.enabled = false;
                     _Param = x.Param;
                     if (cg != null)
                     {
@@ -83,7 +83,7 @@ namespace UnityGame.App.Scene
                 .Subscribe(x =>
                 {
                     camera.depth = defaultDepth;
-                    es.enabled = true;
+                    if (es) es.enabled = true;
                 })
                 .AddTo(this);
             // When another scene is shown, this scene's active children are turned off and
@@ -99,11 +99,11 @@ namespace UnityGame.App.Scene
             _Stream
                 .Where(x => x.Event == SceneEvent.Hide)
                 .Where(x => !x.Name.Equals(name))
-                .Where(_ => es.enabled)
+                .Where(_ => !es || es.enabled)
                 .Subscribe(x =>
                 {
                     camera.depth = x.Priority;
-                    es.enabled = false;
+                    if (es) es.enabled = false;
                     if (cg != null)
                     {
                         LeanTween.alphaCanvas(cg, 0f, FadeSec).setOnComplete(() =>
@@ -139,7 +139,7 @@ namespace UnityGame.App.Scene
                 .Where(x => x.Name.Equals(name))
                 .Subscribe(_ =>
                 {
-                    es.enabled = true;
+                    if (es) es.enabled = true;
                 })
                 .AddTo(this);
             this.OnDestroyAsObservable().Subscribe(_ => 

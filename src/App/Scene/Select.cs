@@ -126,9 +126,8 @@ namespace UnityGame.App.Scene
                         pos = Mathf.Abs(search.Center.y) - areaHeight * 0.5f;
                     }
                 }
-                // Keeps the scroll inside the content; when the content is shorter than the view
-                // the upper bound is below 0.
-                pos = Mathf.Clamp(pos, 0, _Content.sizeDelta.y - areaHeight);
+                // Keeps the scroll inside the content; content shorter than the view stays at 0.
+                pos = Mathf.Clamp(pos, 0, Mathf.Max(0, _Content.sizeDelta.y - areaHeight));
                 _Content.SetLocalPositionY(pos);
 
                 // 描画範囲に入ったらUi作成、出たら開放
