@@ -37,7 +37,7 @@ namespace Tests
             public void Finish() => _Finish.OnNext(Unit.Default);
         }
 
-        public class BallPooler : Pooler<Ball, int>
+        public class TestPooler<T> : Pooler<T, int> where T : Component
         {
             public GameObject Prefab;
 
@@ -299,7 +299,12 @@ namespace Tests
             label.text = "AB";
             label.fontSize = 20;
             Scenes.Add<TextAdjuster>(fit, "_IsLimitWidth", true, "_LimitWidth", 100f);
+            var wide = Ui("Wide").AddComponent<Text>();
+            wide.text = "ABCDEFGHIJ";
+            wide.fontSize = 20;
+            Scenes.Add<TextAdjuster>(wide.gameObject, "_IsLimitWidth", true, "_LimitWidth", 100f);
             Host.Step();
+            Assert.Equal(16, wide.fontSize);
             Assert.Equal("ご意見ありがとうございます。", text.text);
             Assert.Equal("GameFont", text.font.name);
             Assert.Same(ja, image.sprite);
@@ -449,7 +454,7 @@ namespace Tests
             Assert.Equal(new DateTime(1970, 1, 2, 0, 0, 0, 500, DateTimeKind.Utc), time.NowDate);
         }
 
-        // Rule: offline, or a request to a closed port, sets Error and pushes no value.
+        // Rule: offline, or a request to a closed port, sets Error and pushes it.
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -457,7 +462,7 @@ namespace Tests
         {
             var (status, time) = RequestTime($"http://127.0.0.1:{FreePort()}", offline);
             Assert.Equal(GetTimeFromNICT.WWWStatus.Error, status);
-            Assert.Null(time);
+            Assert.Equal(GetTimeFromNICT.WWWStatus.Error, time.Status);
         }
 
         // Job 24: pooled objects preloaded, rented, returned when they finish and reused; IDs count from 1 and restart on Retry.
@@ -467,7 +472,7 @@ namespace Tests
             Boot();
             GameObject prefab = null;
             Host.Prefabs(() => prefab = new GameObject("Ball", typeof(Ball)));
-            var pooler = Place<BallPooler>(Scenes.Obj("Balls"), "_PoolNum", 2, "Prefab", prefab);
+            var pooler = Place<TestPooler<Ball>>(Scenes.Obj("Balls"), "_PoolNum", 2, "Prefab", prefab);
             Ball[] All() => pooler.GetComponentsInChildren<Ball>(true);
             Assert.Equal(2, All().Length);
             Assert.DoesNotContain(All(), x => x.gameObject.activeSelf);
@@ -480,6 +485,11 @@ namespace Tests
             Assert.Equal(2, All().Length);
             pooler.Activate(_ => 3);
             Assert.Equal(3, All().Length);
+            GameObject plain = null;
+            Host.Prefabs(() => plain = new GameObject("Plain"));
+            var set = 0;
+            Assert.True(Place<TestPooler<Transform>>(Scenes.Obj("Plains"), "_PoolNum", 1, "Prefab", plain).Activate(_ => ++set).gameObject.activeSelf);
+            Assert.Equal(1, set);
 
             var ids = Find<IdentificationManager>("GameController");
             Assert.Equal(new[] { 1, 2, 3 }, new[] { ids.GetID(), ids.GetID(), ids.GetID() });

@@ -67,10 +67,11 @@ namespace UnityGame.Utility
 			// Each request starts a fresh result object with Status None.
 			_DateTime = new DateTime();
 
-			// When offline, Status becomes Error and the stream is never updated.
+			// When offline, Status becomes Error and is pushed to the stream.
 			if (Application.internetReachability == NetworkReachability.NotReachable)
 			{
 				_DateTime.Status = WWWStatus.Error;
+				_Stream.Value = _DateTime;
 				return;
 			}
 
@@ -87,9 +88,10 @@ namespace UnityGame.Utility
 					},
 					(ex) =>
 					{
-						// On failure, or after TimeoutSec, only Status changes and no value is
-						// pushed to the stream.
+						// On failure, or after TimeoutSec, Status becomes Error and is pushed to
+						// the stream.
 						_DateTime.Status = WWWStatus.Error;
+						_Stream.Value = _DateTime;
 					}
 				);
 		}

@@ -57,8 +57,10 @@ namespace UnityGame.Utility
 					)
 					.AddTo(this);
 			}
-			// act configures the rented object, and its result is passed to the object's Activate.
-			comp.Activate(act(go));
+			// act configures the rented object, and its result is passed to the object's Activate
+			// when it has one.
+			var param = act(go);
+			comp?.Activate(param);
 			return go;
 		}
 	}

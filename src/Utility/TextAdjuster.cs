@@ -31,7 +31,8 @@ namespace UnityGame.Utility
 			var text = gameObject.GetText();
 			var fontSize = text.fontSize;
 
-			var tmpText = text.text;
+			// Starts empty so that the text already set is fitted on the first Update.
+			var tmpText = "";
 			var tmpText1 = "";
 
 			// Forces one resize on the first LateUpdate.
