@@ -221,6 +221,16 @@ namespace Tests
             Host.Step();
             Assert.Equal(new[] { "destroyBanner", "loadBanner:RECTANGLE:BOTTOM", "hideBanner", "displayBanner" }, IronSource.Calls);
             Assert.Equal(new Rect(390f, 2116f, 300f, 250f), GUI.Drawn.Single().rect);
+            Ad.AdBanner.Show();
+            Ad.AdRectangle.Show();
+            Host.Step();
+            Assert.Equal(new Rect(390f, 2116f, 300f, 250f), GUI.Drawn.Single().rect);
+            Ad.AdBanner.Show();
+            Ad.AdBanner.Load();
+            Ad.AdBanner.Show();
+            Assert.True(IronSource.BannerShown);
+            var loaded = (Delegate)typeof(IronSourceEvents).GetField(nameof(IronSourceEvents.onBannerAdLoadedEvent), BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Assert.Single(loaded.GetInvocationList());
 
             IronSource.Calls.Clear();
             Ad.AdInterstitial.Show();
@@ -242,6 +252,12 @@ namespace Tests
             IronSource.RewardNextVideo = false;
             Ad.AdVideo.Show(() => rewards++);
             Assert.Equal(1, rewards);
+
+            Scenes.Obj("Admob").AddComponent<Ad.Admob.AdRectangle>();
+            Host.Step();
+            IronSource.Calls.Clear();
+            Ad.AdRectangle.Show();
+            Assert.Empty(IronSource.Calls);
         }
 
         // Job 20: pooled effects by type at a place, back when finished and reused; Shiny and ShinyUI pack shine values every frame.

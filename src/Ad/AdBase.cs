@@ -5,7 +5,7 @@ namespace UnityGame.Ad
 {
     /// <summary>
     /// Banner-style ads share one native slot, tracked by _CurrentInstance. Moving the slot to
-    /// another ad type calls ChangeInstance and then reloads.
+    /// another ad type calls ChangeInstance and then reloads; the ad that lost it counts as hidden.
     /// </summary>
     public abstract class AdBase : MonoBehaviour
     {
@@ -36,8 +36,8 @@ namespace UnityGame.Ad
         }
 
         /// <summary>
-        /// Repeated Show calls do nothing until HideBase runs. If another type held the slot, it is
-        /// swapped and reloaded before showing.
+        /// Repeated Show calls do nothing until HideBase or LoadBase runs or another type takes the
+        /// slot. If another type held the slot, it is swapped and reloaded before showing.
         /// </summary>
         public void ShowBase()
         {
@@ -49,6 +49,10 @@ namespace UnityGame.Ad
             _IsShow = true;
             if (_CurrentInstance != this)
             {
+                if (_CurrentInstance != null)
+                {
+                    _CurrentInstance._IsShow = false;
+                }
                 _CurrentInstance = this;
                 ChangeInstance();
                 LoadAd(false);
@@ -72,18 +76,24 @@ namespace UnityGame.Ad
         }
 
         /// <summary>
-        /// Always reloads and then hides, so loading ahead of time never puts an ad on screen.
+        /// Always reloads and then hides, so loading ahead of time never puts an ad on screen and
+        /// the next Show shows it.
         /// </summary>
         public void LoadBase()
         {
             if (_CurrentInstance != this)
             {
+                if (_CurrentInstance != null)
+                {
+                    _CurrentInstance._IsShow = false;
+                }
                 _CurrentInstance = this;
                 ChangeInstance();
             }
 
             LoadAd(false);
             HideAd();
+            _IsShow = false;
         }
 
         protected void CreateTexture(int width, int height, Func<int, int> offset = null)

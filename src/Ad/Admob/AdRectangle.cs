@@ -1,11 +1,7 @@
 using UnityGame.Ad;
 namespace UnityGame.Ad.Admob
 {
-    /// <summary>
-    /// Derives from AdBanner, so it is reached through AdBanner's Show, Hide and Load and takes the
-    /// banner's static slot.
-    /// </summary>
-    public class AdRectangle : global::UnityGame.Ad.AdBanner
+    public class AdRectangle : global::UnityGame.Ad.AdRectangle
     {
         protected override void LoadAd(bool isSetup)
         {

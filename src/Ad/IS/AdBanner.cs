@@ -1,3 +1,4 @@
+using System;
 using UniRx;
 
 using UnityEngine;
@@ -13,24 +14,29 @@ namespace UnityGame.Ad.IS
         private const string AndroidBridge = "com.ironsource.unity.androidbridge.AndroidBridge";
         protected override void LoadAd(bool isSetup)
         {
-            // After each banner load, the native container's vertical shift is reset to 0. This
-            // undoes the lift that the rectangle applies to the same container.
+            // After this banner load, the native container's vertical shift is reset to 0. This
+            // undoes the lift that the rectangle applies to the same container. The handler runs
+            // once and removes itself, so later loads of either ad do not run it again.
             IronSource.Agent.loadBanner(IronSourceBannerSize.BANNER, IronSourceBannerPosition.BOTTOM);
             AndroidJavaObject ins = null;
             using (var cls = new AndroidJavaClass(AndroidBridge))
             {
                 ins = cls.CallStatic<AndroidJavaObject>("getInstance");
             }
-            var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            using var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             var currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-            IronSourceEvents.onBannerAdLoadedEvent += () =>
+            Action onLoaded = null;
+            onLoaded = () =>
             {
+                IronSourceEvents.onBannerAdLoadedEvent -= onLoaded;
                 // Android views may only be changed on the UI thread, hence runOnUiThread.
                 currentActivity.Call("runOnUiThread", new AndroidJavaRunnable(() =>
                 {
                     ins?.Get<AndroidJavaObject>("mBannerContainer")?.Call("setTranslationY", 0f);
                 }));
+                currentActivity.Dispose();
             };
+            IronSourceEvents.onBannerAdLoadedEvent += onLoaded;
         }
 
         protected override void ShowAd()

@@ -19,7 +19,8 @@ namespace UnityGame.Ad.IS
 
         protected override void LoadAd(bool isSetup)
         {
-            // Hidden right after loading so that preloading never shows it.
+            // Hidden right after loading so that preloading never shows it. The loaded handler runs
+            // once and removes itself, so later loads of either ad do not run it again.
             IronSource.Agent.loadBanner(IronSourceBannerSize.RECTANGLE, IronSourceBannerPosition.BOTTOM);
             IronSource.Agent.hideBanner();
             var density = ScreenUtility.GetDensity();
@@ -28,16 +29,20 @@ namespace UnityGame.Ad.IS
             {
                 ins = cls.CallStatic<AndroidJavaObject>("getInstance");
             }
-            var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            using var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             var currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-            IronSourceEvents.onBannerAdLoadedEvent += () =>
+            Action onLoaded = null;
+            onLoaded = () =>
             {
+                IronSourceEvents.onBannerAdLoadedEvent -= onLoaded;
                 currentActivity.Call("runOnUiThread", new AndroidJavaRunnable(() =>
                 {
                     // Lifts the container by 40 density units, e.g. density 3 gives -120 pixels.
                     ins?.Get<AndroidJavaObject>("mBannerContainer")?.Call("setTranslationY", -40f * density);
                 }));
+                currentActivity.Dispose();
             };
+            IronSourceEvents.onBannerAdLoadedEvent += onLoaded;
         }
 
         protected override void ShowAd()
