@@ -42,7 +42,7 @@ namespace Tests
             return Find("Content").GetComponentsInChildren<SelectItem>(true).Where(x => all || x.Active).ToList();
         }
 
-        // Job 1: Init turns logging and multi-touch off, starts the analytics SDKs and loads build scene 1.
+        // Init turns logging and multi-touch off, starts the analytics SDKs and loads build scene 1.
         [Fact]
         public void BootStartsSdksWithLoggingAndMultiTouchOffAndLoadsTop()
         {
@@ -56,7 +56,7 @@ namespace Tests
             Assert.Empty(Host.Errors);
         }
 
-        // Job 2: the first boot saves its flag, sends "startup" and opens the first stage; the next boot stays on Top.
+        // The first boot saves its flag, sends "startup" and opens the first stage; the next boot stays on Top.
         [Fact]
         public void FirstBootSavesTheFlagAndOpensTheFirstStageThenTheTitleStays()
         {
@@ -71,7 +71,7 @@ namespace Tests
             Assert.DoesNotContain("Adbrix.FirstTime:startup", StubLog.Events);
         }
 
-        // Job 3: Start opens Select with the decide sound; Random opens the cleared stage.
+        // Start opens Select with the decide sound; Random opens the cleared stage.
         [Fact]
         public void TitleStartOpensSelectAndRandomOpensAClearedStage()
         {
@@ -90,7 +90,7 @@ namespace Tests
             Assert.Empty(Host.Errors);
         }
 
-        // Job 4: a Changer button loads a scene with PreLoad, Loaded, Showed, input off and fades during the change.
+        // A Changer button loads a scene with PreLoad, Loaded, Showed, input off and fades during the change.
         [Fact]
         public void ChangerButtonLoadsTheSceneWithFadeInAndInputOffUntilShowed()
         {
@@ -128,7 +128,7 @@ namespace Tests
             Assert.Empty(Host.Errors);
         }
 
-        // Job 4: changing back to a listed scene hides and unloads the ones above; Back, Reload and OnChangeScene.
+        // Changing back to a listed scene hides and unloads the ones above; Back, Reload and OnChangeScene.
         [Fact]
         public void ChangeBackBackAndReloadHideUnloadAndShowScenes()
         {
@@ -179,7 +179,7 @@ namespace Tests
             Assert.Empty(Host.Errors);
         }
 
-        // Job 5: a centred grid from a small pool starting at the stage in progress, reused on scrolling; a tile opens its stage.
+        // A centred grid from a small pool starting at the stage in progress, reused on scrolling; a tile opens its stage.
         [Fact]
         public void SelectShowsTilesFromThePoolAtTheStageInProgressAndOpensAStage()
         {

@@ -73,7 +73,7 @@ namespace Tests
             return port;
         }
 
-        // Job 16: encrypted round trip across a restart; new save has a Guid and stage 1; missing stages are added.
+        // Encrypted round trip across a restart; new save has a Guid and stage 1; missing stages are added.
         [Fact]
         public void SaveRoundTripsEncryptedAcrossARestart()
         {
@@ -113,7 +113,7 @@ namespace Tests
             Assert.Empty(Host.Errors);
         }
 
-        // Job 17: PlayBgm starts the BGM a frame after enable; stop, pause for an ad, SE by index, saved mutes, SwitchUI.
+        // PlayBgm starts the BGM a frame after enable; stop, pause for an ad, SE by index, saved mutes, SwitchUI.
         [Fact]
         public void SoundPlaysStopsMutesAndSwitches()
         {
@@ -166,7 +166,7 @@ namespace Tests
             Assert.Same(off, go.GetComponent<Image>().sprite);
         }
 
-        // Job 18: review prompt (two then one or two buttons, texts from the table) to the store or the thanks popup; rectangle hidden meanwhile.
+        // Review prompt (two then one or two buttons, texts from the table) to the store or the thanks popup; rectangle hidden meanwhile.
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -195,7 +195,7 @@ namespace Tests
             Assert.Empty(Host.Errors);
         }
 
-        // Job 19: one slot, show/hide once, placeholder place, interstitial ready or reload, rewarded only when rewarded, SDK once.
+        // One slot, show/hide once, placeholder place, interstitial ready or reload, rewarded only when rewarded, SDK once.
         [Fact]
         public void AdsShareOneSlotAndCallBackOnlyWhenRewarded()
         {
@@ -260,7 +260,7 @@ namespace Tests
             Assert.Empty(IronSource.Calls);
         }
 
-        // Job 20: pooled effects by type at a place, back when finished and reused; Shiny and ShinyUI pack shine values every frame.
+        // Pooled effects by type at a place, back when finished and reused; Shiny and ShinyUI pack shine values every frame.
         [Fact]
         public void EffectsComeFromPoolsAndShineIsPacked()
         {
@@ -298,7 +298,7 @@ namespace Tests
             Assert.Equal(16773120f + 2115f, image.Vertices[0].uv1.y);
         }
 
-        // Job 21: Japanese texts from the table, the _ja image, the loaded font, and a text box fitted and shrunk under its limit.
+        // Japanese texts from the table, the _ja image, the loaded font, and a text box fitted and shrunk under its limit.
         [Fact]
         public void TextsImagesAndFontsFollowTheLanguage()
         {
@@ -333,7 +333,7 @@ namespace Tests
             Assert.Equal(19.2f, size.y, 3);
         }
 
-        // Job 22: splash fade, kept managers, frame rate, screen figures, forwarded clicks, input lock, drag threshold, UV scrolling, prefabs placed.
+        // Splash fade, kept managers, frame rate, screen figures, forwarded clicks, input lock, drag threshold, UV scrolling, prefabs placed.
         [Fact]
         public void ScreenAndInputUtilitiesWork()
         {
@@ -390,7 +390,7 @@ namespace Tests
             Assert.NotNull(Find("Thing(Clone)"));
         }
 
-        // Job 23: reminder on pause, cancelled on resume; text, image and screenshot shares and picture save reach the device.
+        // Reminder on pause, cancelled on resume; text, image and screenshot shares and picture save reach the device.
         [Fact]
         public void RemindersAndSharesReachTheDevice()
         {
@@ -447,7 +447,7 @@ namespace Tests
             }
         }
 
-        // Job 23: server time is read from the JSON reply's st.
+        // Server time is read from the JSON reply's st.
         [Fact]
         public void ServerTimeIsReadFromTheJsonReply()
         {
@@ -481,7 +481,7 @@ namespace Tests
             Assert.Equal(GetTimeFromNICT.WWWStatus.Error, time.Status);
         }
 
-        // Job 24: pooled objects preloaded, rented, returned when they finish and reused; IDs count from 1 and restart on Retry.
+        // Pooled objects preloaded, rented, returned when they finish and reused; IDs count from 1 and restart on Retry.
         [Fact]
         public void PoolsReuseFinishedObjectsAndIdsRestartEachRound()
         {

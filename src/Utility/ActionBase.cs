@@ -5,7 +5,7 @@ using UniRx;
 namespace UnityGame.Utility
 {
 	/// <summary>
-	/// In UnityGame.Utility: PlayBgm (in this namespace) uses it without importing UnityGame.Core.
+	/// Base for behaviours that defer work to the next frame.
 	/// </summary>
 	public class ActionBase : MonoBehaviour
 	{
