@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityGame.App;
 using UnityGame.Utility;
 namespace UnityGame.Ad.IS
 {
@@ -25,7 +26,7 @@ namespace UnityGame.Ad.IS
             }
             IronSource.Agent.init
             (
-                "YOUR_IRONSOURCE_APP_KEY", 
+                DefineSdk.AdIronSource, 
                 IronSourceAdUnits.REWARDED_VIDEO, 
                 IronSourceAdUnits.INTERSTITIAL, 
                 IronSourceAdUnits.BANNER

@@ -137,7 +137,7 @@ namespace UnityGame.App.Game
             _Arrow.SetActive(false);
 
             // One start point plus up to 30 steps of 0.1s covering 3 seconds of flight.
-            const int LinePosNum = 0x1F;
+            const int LinePosNum = 31;
             var guideLinePos = new Vector3[LinePosNum];
             this.LateUpdateAsObservable()
                 .Where(_ => power > 0f)
@@ -159,7 +159,7 @@ namespace UnityGame.App.Game
                         var raycat = Physics2D.CircleCast(prevPos, 0.1f, (p - prevPos).normalized, (p - prevPos).magnitude, netLayer);
                         if (raycat.transform != null)
                         {
-                            if (raycat.transform.CompareTag("Game/Rope"))
+                            if (raycat.transform.CompareTag(Tag.Game.Rope))
                             {
                                 if (raycat.transform.GetComponent<RopeChain>().Attr == RopeAttr.Hard)
                                 {

@@ -67,7 +67,7 @@ namespace UnityGame.App.Game
 
             this.OnCollisionEnter2DAsObservable()
                 .Merge(this.OnCollisionStay2DAsObservable())
-                .Where(x => x.gameObject.CompareTag("Game/Net"))
+                .Where(x => x.gameObject.CompareTag(Tag.Game.Net))
                 .Subscribe(_ =>
                 {
                     // While touching a net, velocity and spin lose a deltaTime share each step, so

@@ -43,7 +43,7 @@ namespace UnityGame.App.Scene
             IgaworksUnityPluginAOS.Common.startApplication();
             IgaworksUnityPluginAOS.Common.startSession();
 
-            Tenjin.getInstance("YOUR_TENJIN_API_KEY").Connect();
+            Tenjin.getInstance(DefineSdk.TenjinApiKey).Connect();
         }
 
         #endregion 
