@@ -38,13 +38,12 @@ namespace UnityGame.Utility
 		{
 			var go = _Pool.Rent();
 			var comp = go.GetComponent<IPoolObject<T2>>();
-			var po = comp as IPoolObject<T2>;
 			// Objects without IPoolObject are never returned to the pool automatically.
-			if (po != null)
+			if (comp != null)
 			{
 				// Take(1) returns the object once per rent. The subscription ends when this
 				// component is destroyed.
-				po.OnFinishStream()
+				comp.OnFinishStream()
 					.Take(1)
 					.Subscribe(
 						_ =>

@@ -17,8 +17,7 @@ namespace UnityGame.Utility
 		{
 			// Converts units on the 640-wide base to screen pixels. On a 1080-wide screen, 100
 			// gives 168.
-			var ret = (int)((float)Screen.width / Resolution.ScreenW * w);
-			return ret;
+			return (int)(Screen.width / Resolution.ScreenW * w);
 		}
 
 		/// <summary>
@@ -27,8 +26,7 @@ namespace UnityGame.Utility
 		public static int ScalingWidth2(int w)
 		{
 			// This is the inverse, from pixels to base units. On a 1080-wide screen, 100 gives 59.
-			var ret = (int)(Resolution.ScreenW / Screen.width * w);
-			return ret;
+			return (int)(Resolution.ScreenW / Screen.width * w);
 		}
 
 		/// <summary>
@@ -36,8 +34,7 @@ namespace UnityGame.Utility
 		/// </summary>
 		public static int ScalingHeight(int h)
 		{
-			var ret = (int)((float)Screen.height / Resolution.ScreenH * h);
-			return ret;
+			return (int)(Screen.height / Resolution.ScreenH * h);
 		}
 
 		/// <summary>
@@ -65,8 +62,7 @@ namespace UnityGame.Utility
 			// 0.998.
 			var b = 320f / 568f;
 			var a = (float)Screen.width / Screen.height;
-			var result = a / b;
-			return result;
+			return a / b;
 		}
 
 		/// <summary>
@@ -77,8 +73,7 @@ namespace UnityGame.Utility
 			// The reciprocal of ScalingAspect, so 1080x1920 gives about 1.002.
 			var b = 320f / 568f;
 			var a = (float)Screen.width / Screen.height;
-			var result = b / a;
-			return result;
+			return b / a;
 		}
 
 		/// <summary>
@@ -139,7 +134,7 @@ namespace UnityGame.Utility
 		public static bool IsVerticallyLong()
 		{
 			// True at 1:2 or narrower. For example, 1125x2436 gives about 0.46.
-			return (float)Screen.width / (float)Screen.height <= 0.5f;
+			return (float)Screen.width / Screen.height <= 0.5f;
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace UnityGame.Utility
 
 		private void Start()
 		{
-			UniRx.Observable.Where(this.UpdateAsObservable(), _ => enabled)
+			this.UpdateAsObservable().Where(_ => enabled)
 				.Subscribe(_ =>
 				{
 					// _Speed is in degrees per frame, so the rotation rate follows the frame rate.

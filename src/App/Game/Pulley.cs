@@ -73,7 +73,7 @@ namespace UnityGame.App.Game {
                 }
                 // Evenly spaced around the wheel. Example: with _Count 3 the spacing is 120°, at a
                 // radius of 1.45 × _Scale.
-                var pos = this.transform.position + Quaternion.Euler(0, 0, _StartAngle + (i * (360f / (float)_Count))) * Vector2.up * radius;
+                var pos = this.transform.position + Quaternion.Euler(0, 0, _StartAngle + (i * (360f / _Count))) * Vector2.up * radius;
                     _Points[i].transform.position = pos;
                     _Targets[i].transform.position = pos;
                 });

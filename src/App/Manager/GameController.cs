@@ -149,7 +149,7 @@ namespace UnityGame.App.Manager
             _Targets.Remove(obj);
             // Example: 4 targets added, 3 left gives 1 - 3/4 = 0.25. If nothing was added, the
             // count is zero and this divides by zero, giving a NaN or infinite float.
-            _Progress.Value = 1f - ( (float)_Targets.Count / (float)_TargetCount );
+            _Progress.Value = 1f - ( (float)_Targets.Count / _TargetCount );
         }
 
         public IObservable<float> OnProgressObservable()

@@ -38,8 +38,7 @@ namespace UnityGame.App.Scene
             // destroyed.
             System.Func<SelectItemParam, SelectItem> getUI = (p) =>
             {
-                var item = GameObject.Instantiate(_PrefabSelectItem, _Content).GetComponent<SelectItem>();
-                return item;
+                return GameObject.Instantiate(_PrefabSelectItem, _Content).GetComponent<SelectItem>();
             };
 
             List<SelectItemParam> param = new List<SelectItemParam>();
