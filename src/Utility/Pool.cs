@@ -9,11 +9,11 @@ namespace UnityGame.Utility
 	public class Pool<T> : ObjectPool<T> where T : Component
 	{
 		private readonly GameObject _Prefab;
-		private readonly Transform _ParenTransform;
+		private readonly Transform _ParentTransform;
 
-		public Pool(Transform parenTransform, GameObject prefab)
+		public Pool(Transform parentTransform, GameObject prefab)
 		{
-			_ParenTransform = parenTransform;
+			_ParentTransform = parentTransform;
 			_Prefab = prefab;
 		}
 
@@ -25,7 +25,7 @@ namespace UnityGame.Utility
 		{
 			var go = GameObject.Instantiate(_Prefab);
 			// New instances start under the given parent.
-			go.transform.SetParent(_ParenTransform);
+			go.transform.SetParent(_ParentTransform);
 			return go.GetComponent<T>();
 		}
 	}

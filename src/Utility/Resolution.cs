@@ -12,7 +12,7 @@ namespace UnityGame.Utility
 		/// <summary>
 		/// フレームレート
 		/// </summary>
-		private const int FrateRate = 60;
+		private const int FrameRate = 60;
 		/// <summary>
 		/// 画面の基準となる横サイズ
 		/// </summary>
@@ -36,7 +36,7 @@ namespace UnityGame.Utility
 			Screen.fullScreen = true;
 			// vSync is turned off so that targetFrameRate takes effect.
 			QualitySettings.vSyncCount = 0;
-			Application.targetFrameRate = FrateRate;
+			Application.targetFrameRate = FrameRate;
 		}
 	}
 }

@@ -43,14 +43,14 @@ namespace UnityGame.App.Effect
 
             // Each vertex gets its height along the shine direction: rotated by _Rotation around
             // (0.5, 0.5) and clamped to 0..1.
-            float[] nomalizedPos = new float[mesh.vertices.Length];
+            float[] normalizedPos = new float[mesh.vertices.Length];
             Vector3 pivot = new Vector3(0.5F, 0.5F, 0F);
             Matrix4x4 mat = Matrix4x4.TRS(pivot, Quaternion.Euler(0F, 0F, _Rotation), Vector3.one)
                             * Matrix4x4.Translate(-pivot);
 
             Enumerable.Range(0, mesh.vertices.Length).ToList().ForEach(i =>
             {
-                nomalizedPos[i] = Mathf.Clamp01((mat * new Vector4(
+                normalizedPos[i] = Mathf.Clamp01((mat * new Vector4(
                     mesh.vertices[i].x,
                     mesh.vertices[i].y,
                     mesh.vertices[i].z,
@@ -71,7 +71,7 @@ namespace UnityGame.App.Effect
                     Enumerable.Range(0, mesh.vertices.Length).ToList().ForEach(i =>
                     {
                         uv2[i].x = PackToFloat(
-                            nomalizedPos[i],
+                            normalizedPos[i],
                             _Softness,
                             _Width,
                             _Brightness

@@ -26,7 +26,7 @@ namespace UnityGame.App.Game {
 		private float _Scale = 0.6f;
 
 		Subject<Unit> _ShotStream = new Subject<Unit>();
-		List<GameObject> _Knifs = new List<GameObject>();
+		List<GameObject> _Knives = new List<GameObject>();
 
 		void Start() {
 			var collider = GetComponentInChildren<Collider2D>();
@@ -35,26 +35,26 @@ namespace UnityGame.App.Game {
 			var isMove = GetComponent<MovePingpong>() != null;
 
 			_Params.ForEach(x => {
-				var knif = Instantiate(_PrefabKnife, transform);
-				knif.transform.rotation = Quaternion.Euler(0, 0, x.KnifeAngle);
-				knif.transform.localScale = Vector3.one * _Scale;
+				var knife = Instantiate(_PrefabKnife, transform);
+				knife.transform.rotation = Quaternion.Euler(0, 0, x.KnifeAngle);
+				knife.transform.localScale = Vector3.one * _Scale;
 				if (isMove)
 				{
-					knif.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+					knife.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
 				}
-				_Knifs.Add(knif);
+				_Knives.Add(knife);
 			});
 
 			this.UpdateAsObservable()
 				.Where(_ => collider.enabled)
 				.Subscribe(_ => {
-					_Knifs.ForEach(knif => {
-						// A knife's index in _Knifs matches its Param, because both lists are
+					_Knives.ForEach(knife => {
+						// A knife's index in _Knives matches its Param, because both lists are
 						// filled in the same order.
-						var index = _Knifs.IndexOf(knif);
+						var index = _Knives.IndexOf(knife);
 						var speed = _Params[index].Speed;
 						if (Mathf.Abs(speed) > Mathf.Epsilon) {
-							knif.transform.Rotate(0, 0, speed * Time.deltaTime);
+							knife.transform.Rotate(0, 0, speed * Time.deltaTime);
 						}
 					});
 				});
@@ -66,9 +66,9 @@ namespace UnityGame.App.Game {
 				.Take(1)
 				.Subscribe(_ => {
 					collider.enabled = false;
-					_Knifs.ForEach(knif => {
-						var index = _Knifs.IndexOf(knif);
-						knif.GetComponent<Knife>().Shot(_Params[index].Power);
+					_Knives.ForEach(knife => {
+						var index = _Knives.IndexOf(knife);
+						knife.GetComponent<Knife>().Shot(_Params[index].Power);
 					});
 					LeanTween.scale(sr.gameObject, Vector2.one * 1.2f, 0.5f);
 					LeanTween.value(sr.gameObject, 1, 0, 0.5f)

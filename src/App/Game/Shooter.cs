@@ -156,20 +156,20 @@ namespace UnityGame.App.Game
                     {
                         var p = CalcRigidSimulate(transform.position, force, 1f, f);
                         var netLayer = LayerMask.GetMask("Net");
-                        var raycat = Physics2D.CircleCast(prevPos, 0.1f, (p - prevPos).normalized, (p - prevPos).magnitude, netLayer);
-                        if (raycat.transform != null)
+                        var raycast = Physics2D.CircleCast(prevPos, 0.1f, (p - prevPos).normalized, (p - prevPos).magnitude, netLayer);
+                        if (raycast.transform != null)
                         {
-                            if (raycat.transform.CompareTag(Tag.Game.Rope))
+                            if (raycast.transform.CompareTag(Tag.Game.Rope))
                             {
-                                if (raycat.transform.GetComponent<RopeChain>().Attr == RopeAttr.Hard)
+                                if (raycast.transform.GetComponent<RopeChain>().Attr == RopeAttr.Hard)
                                 {
-                                    p = raycat.point;
+                                    p = raycast.point;
                                     isCollision = true;
                                 }
                             }
                             else
                             {
-                                p = raycat.point;
+                                p = raycast.point;
                                 isCollision = true;
                             }
                         }
