@@ -158,7 +158,7 @@ namespace Tests
             Assert.Empty(Host.Errors);
         }
 
-        // Rule: a scene without an EventSystem still loads, shows, and is hidden when changing back.
+        // A scene without an EventSystem still loads, shows, and is hidden when changing back.
         [Fact]
         public void SceneWithoutEventSystemShowsAndIsHidden()
         {
@@ -219,7 +219,7 @@ namespace Tests
             Assert.Empty(Host.Errors);
         }
 
-        // Rules: Random does nothing while no stage is cleared; a locked tile shows no number and takes no click.
+        // Random does nothing while no stage is cleared; a locked tile shows no number and takes no click.
         [Fact]
         public void RandomWithNothingClearedAndLockedTilesDoNothing()
         {

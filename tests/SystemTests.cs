@@ -99,7 +99,7 @@ namespace Tests
             Assert.NotNull(Find("Top"));
         }
 
-        // Rule: a save file that does not decrypt gives the defaults (first boot), with Guid and stage 1 filled.
+        // A save file that does not decrypt gives the defaults (first boot), with Guid and stage 1 filled.
         [Fact]
         public void SaveThatDoesNotDecryptGivesTheDefaults()
         {
@@ -470,7 +470,7 @@ namespace Tests
             Assert.Equal(new DateTime(1970, 1, 2, 0, 0, 0, 500, DateTimeKind.Utc), time.NowDate);
         }
 
-        // Rule: offline, or a request to a closed port, sets Error and pushes it.
+        // Offline, or a request to a closed port, sets Error and pushes it.
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
